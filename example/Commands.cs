@@ -1,0 +1,179 @@
+// The example's typed commands, in place of the clicks and drags a player makes in Unity, one a line.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class Commands
+{
+    public const float FrameSeconds = 0.02f;
+
+    public const string Help =
+        "commands: show | click ADDRESS | set ADDRESS NUMBER | toggle ADDRESS on|off | type ADDRESS TEXT\n" +
+        "          | wait SECONDS | menu ADDRESS ITEM [ARGUMENT] | quit\n" +
+        "an ADDRESS is a path of object names as show prints it, or any unique tail of one";
+
+    /// <summary>
+    /// Carries out one command line and returns what it prints; each command but show and wait is followed
+    /// by one frame.
+    /// </summary>
+    public static string Run(string line)
+    {
+        string[] words = line.Trim().Split(' ', 2);
+        string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
+        string[] target = rest.Split(' ', 2);
+        string value = target.Length > 1 ? target[1].Trim() : string.Empty;
+        try
+        {
+            switch (words[0])
+            {
+                case "": return string.Empty;
+                case "show": return Show();
+                case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return string.Empty;
+                case "quit": Application.Quit(); return string.Empty;
+                case "click": Click(Find(target[0])); break;
+                case "set": Find(target[0]).GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture); break;
+                case "toggle": Find(target[0]).GetComponent<Toggle>().isOn = value == "on"; break;
+                case "type": Find(target[0]).GetComponent<Text>().text = value; break;
+                case "menu": ContextMenu(Find(target[0]), value); break;
+                default: return Help + "\n";
+            }
+        }
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is NullReferenceException)
+        {
+            return e.Message + "\n";
+        }
+        SceneManager.Step(FrameSeconds);
+        return string.Empty;
+    }
+
+    /// <summary>
+    /// Runs frames for that many seconds; game time stands still in them while the game is paused.
+    /// </summary>
+    public static void Wait(float seconds)
+    {
+        for (int frame = 0; frame < Math.Round(seconds / FrameSeconds) && !Application.hasQuit; frame++)
+        {
+            SceneManager.Step(FrameSeconds);
+        }
+    }
+
+    /// <summary>
+    /// A button press when it is active and interactable; anything else is clicked as a world object.
+    /// </summary>
+    static void Click(GameObject gameObject)
+    {
+        Button button = gameObject.GetComponent<Button>();
+        if (button == null) { SceneManager.Click(gameObject); }
+        else if (button.interactable) { button.onClick.Invoke(); }
+    }
+
+    /// <summary>
+    /// Calls the context menu item of the object's behaviours whose name the text starts with, handing it
+    /// the rest of the text where it takes an argument.
+    /// </summary>
+    static void ContextMenu(GameObject gameObject, string text)
+    {
+        foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
+        {
+            foreach (MethodInfo method in behaviour.GetType().GetMethods())
+            {
+                UnityEngine.ContextMenu item = method.GetCustomAttribute<UnityEngine.ContextMenu>();
+                if (item == null || !text.StartsWith(item.menuItem)) { continue; }
+                string argument = text.Substring(item.menuItem.Length).Trim();
+                method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : new object[] { argument });
+                return;
+            }
+        }
+        throw new ArgumentException("no context menu item: " + text);
+    }
+
+    //============================================================================
+    // Addresses
+    //============================================================================
+    /// <summary>
+    /// The active object at that address, or at the only address that ends with it.
+    /// </summary>
+    public static GameObject Find(string address)
+    {
+        Transform[] found = Object.FindObjectsOfType<Transform>().Where(t => Address(t) == address).ToArray();
+        if (found.Length == 0)
+        {
+            found = Object.FindObjectsOfType<Transform>().Where(t => Address(t).EndsWith("/" + address)).ToArray();
+        }
+        if (found.Length == 1) { return found[0].gameObject; }
+        throw new ArgumentException((found.Length == 0 ? "nothing active at " : "more than one object at ") + address);
+    }
+
+    /// <summary>
+    /// The names from the root down, joined by '/'; a name that siblings share gets its place among them, [0] on.
+    /// </summary>
+    public static string Address(Transform transform)
+    {
+        Transform[] siblings = transform.parent != null
+            ? Enumerable.Range(0, transform.parent.childCount).Select(transform.parent.GetChild).ToArray()
+            : Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray();
+        Transform[] namesakes = siblings.Where(s => s.gameObject.name == transform.gameObject.name).ToArray();
+        string name = transform.gameObject.name + (namesakes.Length > 1 ? "[" + Array.IndexOf(namesakes, transform) + "]" : "");
+        return transform.parent == null ? name : Address(transform.parent) + "/" + name;
+    }
+
+    //============================================================================
+    // Show
+    //============================================================================
+    /// <summary>
+    /// Every active Text, Toggle, Slider and Button, each pawn with its position and health, and what each
+    /// sound source plays.
+    /// </summary>
+    public static string Show()
+    {
+        StringBuilder s = new StringBuilder();
+        foreach (Text t in Object.FindObjectsOfType<Text>())
+        {
+            s.AppendLine("text    " + Address(t.transform) + ": \"" + t.text + "\"");
+        }
+        foreach (Toggle t in Object.FindObjectsOfType<Toggle>())
+        {
+            s.AppendLine("toggle  " + Address(t.transform) + ": " + (t.isOn ? "on" : "off"));
+        }
+        foreach (Slider t in Object.FindObjectsOfType<Slider>())
+        {
+            s.AppendLine("slider  " + Address(t.transform) + ": " + Number(t.value) + " (" + Number(t.minValue) + " to " + Number(t.maxValue) + ")" + PinsOf(t));
+        }
+        foreach (Button b in Object.FindObjectsOfType<Button>())
+        {
+            CanvasGroup group = b.GetComponent<CanvasGroup>();
+            s.AppendLine("button  " + Address(b.transform) + (b.interactable ? "" : " (not interactable)") + (group == null ? "" : " alpha " + Number(group.alpha)));
+        }
+        foreach (Pawn p in Object.FindObjectsOfType<Pawn>())
+        {
+            s.AppendLine("pawn    " + Address(p.transform) + " at " + (Vector2)p.transform.position + " health " + Number(p.GetHealth()) + " of " + Number(p.maxHealth));
+        }
+        foreach (AudioSource a in Object.FindObjectsOfType<AudioSource>())
+        {
+            s.AppendLine("audio   " + Address(a.transform) + ": " + (a.isPlaying ? "playing " : "stopped ") + (a.clip == null ? "nothing" : a.clip.name) +
+                " at volume " + Number(a.volume) + "; played " + string.Join(", ", a.played.Skip(a.played.Count - 5)));
+        }
+        return s.ToString();
+    }
+
+    /// <summary>
+    /// Where the pins stand along an upright bar, from 0 at its foot to 1 at its top.
+    /// </summary>
+    static string PinsOf(Slider slider)
+    {
+        RectTransform bar = (RectTransform)slider.transform;
+        if (bar.childCount == 0) { return ""; }
+        return "; pins at " + string.Join(" ", Enumerable.Range(0, bar.childCount).Select(i => Number(bar.GetChild(i).localPosition.y / bar.rect.height + 0.5f)));
+    }
+
+    static string Number(float value)
+    {
+        return value.ToString("0.##", CultureInfo.InvariantCulture);
+    }
+}
