@@ -56,6 +56,9 @@ public class LevelEditor : MonoBehaviour
 
     private void OnEnable()
     {
+        // A selection from an earlier opening points into another round.
+        selectedWave = -1;
+
         // Setup the round pane first
         uiRoundTitle_Txt.text = Game.CurrentRoundSettings.roundTitle;
         // Setting slider values here fires no handlers yet, because the listeners are only added
@@ -101,6 +104,8 @@ public class LevelEditor : MonoBehaviour
         }
 
         Debug.Log("Exists...");
+        // The selection points into the round that is replaced.
+        selectedWave = -1;
         Game.CurrentRoundSettings = WaveSpawner.instance.LoadLevel(fileName);
         UpdateRoundPane(Game.CurrentRoundSettings);
 
@@ -245,23 +250,9 @@ public class LevelEditor : MonoBehaviour
         uiProgressText.text = uiProgressSlider.value + " (sec)";
 
         // The enemy toggles are written into the previously selected wave before the selection
-        // moves, because the toggle handler itself stores nothing.
+        // moves.
         if (selectedWave != -1)
-        {
-            List<int> enemyTypes = new List<int>();
-            enemyTypes.Clear();
-
-            if (uiWaveEasyEnemy_Tgl.isOn)
-                enemyTypes.Add(0);
-
-            if (uiWaveNormalEnemy_Tgl.isOn)
-                enemyTypes.Add(1);
-
-            if (uiWaveHardEnemy_Tgl.isOn)
-                enemyTypes.Add(2);
-
-            Game.CurrentRoundSettings.waves[selectedWave].enemyTypes = enemyTypes.ToArray();
-        }
+            OnWaveEnemyToggleChange(true);
 
         // If two waves share a start time, the last one in the array wins.
         selectedWave = -1;
@@ -309,15 +300,17 @@ public class LevelEditor : MonoBehaviour
         uiWaveSpawnCount_Txt.text = "(" + _waveInfo.enemiesPerSpawn + ")";
 
         // All three toggles are cleared first so types from the previous wave don't remain
-        // switched on.
+        // switched on. The wave's types are read before, since each toggle change stores the
+        // toggles into the wave.
+        int[] enemyTypes = _waveInfo.enemyTypes;
         uiWaveEasyEnemy_Tgl.isOn = false;
         uiWaveNormalEnemy_Tgl.isOn = false;
         uiWaveHardEnemy_Tgl.isOn = false;
-        for (int i = 0; i < _waveInfo.enemyTypes.Length; i++)
+        for (int i = 0; i < enemyTypes.Length; i++)
         {
-            if (_waveInfo.enemyTypes[i] == 0) uiWaveEasyEnemy_Tgl.isOn = true;
-            if (_waveInfo.enemyTypes[i] == 1) uiWaveNormalEnemy_Tgl.isOn = true;
-            if (_waveInfo.enemyTypes[i] == 2) uiWaveHardEnemy_Tgl.isOn = true;
+            if (enemyTypes[i] == 0) uiWaveEasyEnemy_Tgl.isOn = true;
+            if (enemyTypes[i] == 1) uiWaveNormalEnemy_Tgl.isOn = true;
+            if (enemyTypes[i] == 2) uiWaveHardEnemy_Tgl.isOn = true;
         }
     }
 
@@ -353,9 +346,21 @@ public class LevelEditor : MonoBehaviour
         UpdateWavePane(Game.CurrentRoundSettings.waves[selectedWave]);
     }
     /// <summary>
-    /// Left empty; the enemy type toggles are stored only when OnScrub runs.
+    /// Stores the three enemy type toggles into the selected wave.
     /// </summary>
     void OnWaveEnemyToggleChange(bool _v)
     {
+        List<int> enemyTypes = new List<int>();
+
+        if (uiWaveEasyEnemy_Tgl.isOn)
+            enemyTypes.Add(0);
+
+        if (uiWaveNormalEnemy_Tgl.isOn)
+            enemyTypes.Add(1);
+
+        if (uiWaveHardEnemy_Tgl.isOn)
+            enemyTypes.Add(2);
+
+        Game.CurrentRoundSettings.waves[selectedWave].enemyTypes = enemyTypes.ToArray();
     }
 }

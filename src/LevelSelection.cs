@@ -49,7 +49,7 @@ public class LevelSelection : MonoBehaviour
 
     public void CreateCustomLevel()
     {
-        if (uiCreateCustom_Txt.text == null)
+        if (string.IsNullOrEmpty(uiCreateCustom_Txt.text))
             return;
 
         Game.CurrentRoundSettings = new RoundSetting();

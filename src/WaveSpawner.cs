@@ -305,7 +305,7 @@ public class WaveSpawner : MonoBehaviour
     [ContextMenu("Save Round Settings")]
     public void EditorSaveLevel()
     {
-        SaveLevel(Application.dataPath + "/Levels/Custom/" + Game.CurrentRoundSettings.roundTitle + ".lvl", Game.CurrentRoundSettings);
+        SaveLevel(Application.dataPath + "/Levels/Custom/" + Game.CurrentRoundSettings.roundTitle + ".lv", Game.CurrentRoundSettings);
     }
 
     [ContextMenu("Load Round Settings")]
