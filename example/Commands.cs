@@ -127,8 +127,8 @@ public static class Commands
     // Show
     //============================================================================
     /// <summary>
-    /// Every active Text, Toggle, Slider and Button, each pawn with its position and health, and what each
-    /// sound source plays.
+    /// Every active Text, Toggle, Slider and Button, each pawn with its position and health, the scale of
+    /// what pulsates, and what each sound source plays.
     /// </summary>
     public static string Show()
     {
@@ -153,6 +153,10 @@ public static class Commands
         foreach (Pawn p in Object.FindObjectsOfType<Pawn>())
         {
             s.AppendLine("pawn    " + Address(p.transform) + " at " + (Vector2)p.transform.position + " health " + Number(p.GetHealth()) + " of " + Number(p.maxHealth));
+        }
+        foreach (Pulsate p in Object.FindObjectsOfType<Pulsate>())
+        {
+            s.AppendLine("pulsate " + Address(p.transform) + ": scale " + (Vector2)p.transform.localScale);
         }
         foreach (AudioSource a in Object.FindObjectsOfType<AudioSource>())
         {
