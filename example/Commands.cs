@@ -19,8 +19,8 @@ public static class Commands
         "an ADDRESS is a path of object names as show prints it, or any unique tail of one";
 
     /// <summary>
-    /// Carries out one command line and returns what it prints; each command but show and wait is followed
-    /// by one frame.
+    /// Carries out one command line and returns what it prints. A command but show and wait acts in the next
+    /// frame, where Unity handles input: after the fixed steps, before Update.
     /// </summary>
     public static string Run(string line)
     {
@@ -28,6 +28,7 @@ public static class Commands
         string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
         string[] target = rest.Split(' ', 2);
         string value = target.Length > 1 ? target[1].Trim() : string.Empty;
+        Action input;
         try
         {
             switch (words[0])
@@ -35,21 +36,28 @@ public static class Commands
                 case "": return string.Empty;
                 case "show": return Show();
                 case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return string.Empty;
-                case "quit": Application.Quit(); return string.Empty;
-                case "click": Click(Find(target[0])); break;
-                case "set": Find(target[0]).GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture); break;
-                case "toggle": Find(target[0]).GetComponent<Toggle>().isOn = value == "on"; break;
-                case "type": Find(target[0]).GetComponent<Text>().text = value; break;
-                case "menu": ContextMenu(Find(target[0]), value); break;
+                case "quit": input = Application.Quit; break;
+                case "click": input = Click(Find(target[0])); break;
+                case "set": { Slider slider = Get<Slider>(target[0]); float number = float.Parse(value, CultureInfo.InvariantCulture); input = () => slider.value = number; break; }
+                case "toggle": { Toggle toggle = Get<Toggle>(target[0]); input = () => toggle.isOn = value == "on"; break; }
+                case "type": { Text text = Get<Text>(target[0]); input = () => text.text = value; break; }
+                case "menu": input = ContextMenu(Find(target[0]), value); break;
                 default: return Help + "\n";
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is NullReferenceException)
+        catch (Exception e) when (e is ArgumentException || e is FormatException)
         {
             return e.Message + "\n";
         }
-        SceneManager.Step(FrameSeconds);
+        SceneManager.Step(FrameSeconds, input);
         return string.Empty;
+    }
+
+    static T Get<T>(string address) where T : Component
+    {
+        T found = Find(address).GetComponent<T>();
+        if (found == null) { throw new ArgumentException("no " + typeof(T).Name + " at " + address); }
+        return found;
     }
 
     /// <summary>
@@ -66,18 +74,18 @@ public static class Commands
     /// <summary>
     /// A button press when it is active and interactable; anything else is clicked as a world object.
     /// </summary>
-    static void Click(GameObject gameObject)
+    static Action Click(GameObject gameObject)
     {
         Button button = gameObject.GetComponent<Button>();
-        if (button == null) { SceneManager.Click(gameObject); }
-        else if (button.interactable) { button.onClick.Invoke(); }
+        if (button == null) { return () => SceneManager.Click(gameObject); }
+        return () => { if (button.interactable) { button.onClick.Invoke(); } };
     }
 
     /// <summary>
     /// Calls the context menu item of the object's behaviours whose name the text starts with, handing it
     /// the rest of the text where it takes an argument.
     /// </summary>
-    static void ContextMenu(GameObject gameObject, string text)
+    static Action ContextMenu(GameObject gameObject, string text)
     {
         foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
         {
@@ -86,8 +94,7 @@ public static class Commands
                 UnityEngine.ContextMenu item = method.GetCustomAttribute<UnityEngine.ContextMenu>();
                 if (item == null || !text.StartsWith(item.menuItem)) { continue; }
                 string argument = text.Substring(item.menuItem.Length).Trim();
-                method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : new object[] { argument });
-                return;
+                return () => method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : new object[] { argument });
             }
         }
         throw new ArgumentException("no context menu item: " + text);
