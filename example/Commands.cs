@@ -134,8 +134,8 @@ public static class Commands
     // Show
     //============================================================================
     /// <summary>
-    /// Every active Text, Toggle, Slider and Button, each pawn with its position and health, the scale of
-    /// what pulsates, and what each sound source plays.
+    /// Every active Text, Toggle, Slider and Button, each pawn with its position and health, the other copies
+    /// (bullets, effects), the shields, the scale of what pulsates, and what each sound source plays.
     /// </summary>
     public static string Show()
     {
@@ -159,7 +159,18 @@ public static class Commands
         }
         foreach (Pawn p in Object.FindObjectsOfType<Pawn>())
         {
-            s.AppendLine("pawn    " + Address(p.transform) + " at " + (Vector2)p.transform.position + " health " + Number(p.GetHealth()) + " of " + Number(p.maxHealth));
+            DefensivePawn turret = p as DefensivePawn;
+            s.AppendLine("pawn    " + Address(p.transform) + " at " + (Vector2)p.transform.position + " health " + Number(p.GetHealth()) + " of " + Number(p.maxHealth) +
+                (turret != null ? "; rings " + turret.defenseRings.Count(r => r.activeSelf) + ", weapon " + string.Join(" ", turret.weapons.Where(w => w.activeSelf).Select(w => w.name)) : "") +
+                (p is Sol sol ? "; overlay scale " + Number(sol.healthOverlay.localScale.x) : ""));
+        }
+        foreach (Transform t in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.name.EndsWith("(Clone)") && t.GetComponent<Pawn>() == null))
+        {
+            s.AppendLine("object  " + Address(t) + " at " + (Vector2)t.position);
+        }
+        foreach (Shield shield in Object.FindObjectsOfType<Shield>())
+        {
+            s.AppendLine("shield  " + Address(shield.transform) + ": " + (shield.IsEnabled() ? "on" : "off, greyed") + (shield.flashTransform.localScale.y > 0 ? ", flashing" : ""));
         }
         foreach (Pulsate p in Object.FindObjectsOfType<Pulsate>())
         {

@@ -120,18 +120,10 @@ public class WaveSpawner : MonoBehaviour
         Debug.Log("Final Score: " + score.ToString("N0"));
 
         uiFinalTally.text = score.ToString("N0");
-        if (score >= Game.CurrentRoundSettings.goldScore)
-        {
-            uiGold.isOn = true;
-        }
-        if (score >= Game.CurrentRoundSettings.silverScore)
-        {
-            uiSilver.isOn = true;
-        }
-        if (score >= Game.CurrentRoundSettings.bronzeScore)
-        {
-            uiBronze.isOn = true;
-        }
+        // Each medal is set both ways, so one lit by an earlier round goes out.
+        uiGold.isOn = score >= Game.CurrentRoundSettings.goldScore;
+        uiSilver.isOn = score >= Game.CurrentRoundSettings.silverScore;
+        uiBronze.isOn = score >= Game.CurrentRoundSettings.bronzeScore;
 
         Game.CurrentRoundSettings.playerData.hasPlayedThrough = true;
 

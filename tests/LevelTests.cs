@@ -67,6 +67,7 @@ public class LevelTests : SceneTest
     {
         Run("type CustomName A", "click Create", "click AddWave", "set Scrubber 10", "click AddWave",
             "toggle WavePane/Hard on", "toggle WavePane/Easy off", "click Save");
+        Assert.Equal(new[] { 2 }, Read(Path.Combine(levels, "Custom", "A.lv")).waves[1].enemyTypes);
 
         // A new round opens with nothing selected, so a wave can be added to it
         Run("click Back", "type CustomName B", "click Create", "set Scrubber 10", "click AddWave", "toggle WavePane/Normal on");

@@ -251,19 +251,38 @@ public class RoundTests : SceneTest
         Assert.Equal(saved.starRating > 1, Get<Toggle>("Easy/Icon(Clone)/Silver").isOn);
     }
 
-    [Fact]
-    public void DefeatScoresAtTheBronzeThresholdAsOneStar()
+    /// <summary>
+    /// Plays the easy level and lets Sol die in its second second, with that much matter.
+    /// </summary>
+    static void LoseEasyWith(int matter)
     {
-        PlayEasy();
-        Run("wait 1");
+        Run("click Easy/Icon(Clone)/Play", "wait 1");
+        Game.SetCash(matter);
         Game.Sol().Damage(100);
         Run("wait 1.1");
         Assert.Equal("Defeat...", TextOf("Victory/Title"));
         Assert.Equal("0", TextOf("SolHealth"));
+    }
+
+    [Fact]
+    public void DefeatLightsTheMedalsItsScoreReachesAndSavesOnlyABest()
+    {
+        // 4 shields and the matter: 60,000 is the bronze score, one star
+        string file = Path.Combine(levels, "Easy", "Easy 1.lv");
+        LoseEasyWith(50000);
         Assert.Equal(60000.ToString("N0"), TextOf("FinalScore"));
-        Assert.True(Get<Toggle>("Victory/Bronze").isOn);
-        Assert.False(Get<Toggle>("Victory/Silver").isOn);
-        Assert.Equal(1, Read(Path.Combine(levels, "Easy", "Easy 1.lv")).playerData.starRating);
+        Assert.Equal(new[] { false, false, true }, new[] { "Gold", "Silver", "Bronze" }.Select(m => Get<Toggle>("Victory/" + m).isOn));
+        Assert.Equal(1, Read(file).playerData.starRating);
+
+        Run("click Continue");
+        LoseEasyWith(200000);
+        Assert.Equal(new[] { true, true, true }, new[] { "Gold", "Silver", "Bronze" }.Select(m => Get<Toggle>("Victory/" + m).isOn));
+        Assert.Equal(3, Read(file).playerData.starRating);
+
+        Run("click Continue");
+        LoseEasyWith(50000);
+        Assert.Equal(new[] { false, false, true }, new[] { "Gold", "Silver", "Bronze" }.Select(m => Get<Toggle>("Victory/" + m).isOn));
+        Assert.Equal(210000, Read(file).playerData.highestScore);
     }
 
     [Fact]
