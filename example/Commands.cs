@@ -20,7 +20,7 @@ public static class Commands
 
     /// <summary>
     /// Carries out one command line and returns what it prints. A command but show and wait acts in the next
-    /// frame, where Unity handles input: after the fixed steps, before Update.
+    /// frame, where Unity handles input: after the fixed steps, before Update; a second frame follows.
     /// </summary>
     public static string Run(string line)
     {
@@ -50,6 +50,8 @@ public static class Commands
             return e.Message + "\n";
         }
         SceneManager.Step(FrameSeconds, input);
+        // One more frame, so that what the input made has started
+        SceneManager.Step(FrameSeconds);
         return string.Empty;
     }
 
