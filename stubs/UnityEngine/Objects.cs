@@ -34,8 +34,7 @@ namespace UnityEngine
         /// </summary>
         public static void Destroy(Object obj, float t = 0f)
         {
-            GameObject g = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (g != null) { SceneManager.Destroy(g, t); }
+            if (obj is GameObject g) { SceneManager.Destroy(g, t); }
         }
 
         /// <summary>
