@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Formats.Nrbf;
+using System.Reflection;
 
 [System.Serializable]
 public enum PrizeLevel
@@ -321,13 +323,42 @@ public class WaveSpawner : MonoBehaviour
     {
         levelPath = _path;
         FileStream file = File.Open(_path, FileMode.Open);
-        BinaryFormatter formatter = new BinaryFormatter();
-        Game.CurrentRoundSettings = (RoundSetting)formatter.Deserialize(file);
+        // The file is read as plain records, so no type that it names is ever created.
+        Game.CurrentRoundSettings = (RoundSetting)ReadRecord(NrbfDecoder.DecodeClassRecord(file), typeof(RoundSetting));
 
         file.Close();
 
         ResetGame();
 
         return Game.CurrentRoundSettings;
+    }
+
+    /// <summary>
+    /// Fills a new _type field by field from a record that SaveLevel wrote; a field holding a class
+    /// or an array of one is filled the same way as the type the field declares.
+    /// </summary>
+    static object ReadRecord(ClassRecord _record, System.Type _type)
+    {
+        object value = System.Activator.CreateInstance(_type);
+        foreach (FieldInfo field in _type.GetFields())
+        {
+            object raw = _record.GetRawValue(field.Name);
+            if (field.FieldType.IsEnum)
+                raw = System.Enum.ToObject(field.FieldType, ((ClassRecord)raw).GetInt32("value__"));
+            else if (raw is ClassRecord)
+                raw = ReadRecord((ClassRecord)raw, field.FieldType);
+            else if (raw is SZArrayRecord<SerializationRecord>)
+            {
+                SerializationRecord[] records = ((SZArrayRecord<SerializationRecord>)raw).GetArray();
+                System.Array array = System.Array.CreateInstance(field.FieldType.GetElementType(), records.Length);
+                for (int i = 0; i < records.Length; i++)
+                    array.SetValue(ReadRecord((ClassRecord)records[i], field.FieldType.GetElementType()), i);
+                raw = array;
+            }
+            else if (raw is ArrayRecord)
+                raw = ((ArrayRecord)raw).GetArray(field.FieldType);
+            field.SetValue(value, raw);
+        }
+        return value;
     }
 }
