@@ -32,7 +32,6 @@ public static class GameScene
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.punchSource = Child("PunchSource", audio.transform).AddComponent<AudioSource>();
         audio.loopedSource = Child("LoopedSource", audio.transform).AddComponent<AudioSource>();
-        audio.loopedSource.volume = 0;
         foreach (string sound in new[] { "Rob_SK", "Rob_WS", "Boom_3", "Boom_1", "Hit_1" })
         {
             audio.audioSets.Add(new AudioSet { name = sound, clip = new AudioClip { name = sound } });

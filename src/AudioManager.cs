@@ -70,6 +70,8 @@ public class AudioManager : MonoBehaviour {
 
         float vol = Random.Range(_audioSet.volumeMin, _audioSet.volumeMax);
 
+        // The clip fades in from silence, however loud the source was left.
+        _source.volume = 0f;
         _source.Play();
         // Lerping toward vol + 0.1 lets the volume pass vol in finite time; without the extra 0.1
         // the loop would never end. The volume may finish a little above vol.

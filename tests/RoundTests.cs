@@ -38,6 +38,8 @@ public class RoundTests : SceneTest
         float volume = Looped().volume;
         Run("wait 2");
         Assert.True(Looped().isPlaying && Looped().volume > volume);
+        Run("wait 6");
+        Assert.InRange(Looped().volume, 0.2f, 0.6f);
     }
 
     [Fact]
