@@ -236,6 +236,13 @@ public class WaveSpawner : MonoBehaviour
 
         while(Game.GetEnemyPawnCount() > 0)
         { 
+            // Sol can still fall to the enemies left once time is up
+            if(Game.Sol().GetHealth() <= 0)
+            {
+                StopAllCoroutines();
+                TallyScore();
+                ShowDefeat();
+            }
             yield return 0;
         }
 
@@ -251,10 +258,11 @@ public class WaveSpawner : MonoBehaviour
         // Spawn a set number of enemies per spawn
         for(int itt = 0; itt < _wave.spawnIterations; itt++)
         {
-            // Prevents enemies from spawning in the same location
+            // Prevents enemies from spawning in the same location, so no more spawn at once than
+            // there are portals in use
             List<int> prevSpawnSpots = new List<int>();
 
-            for (int i = 0; i < _wave.enemiesPerSpawn; i++)
+            for (int i = 0; i < _wave.enemiesPerSpawn && i < Game.CurrentRoundSettings.portalsUsed; i++)
             {
                 int spawnPoint = -1;
                 do

@@ -2,6 +2,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,6 +63,12 @@ public class RoundTests : SceneTest
         Assert.Equal(2, Enemies().Select(e => System.Array.IndexOf(portals, e.transform.position)).Where(i => i >= 0).Distinct().Count());
         Run("wait 10");
         Assert.Equal(2, Enemies().Count(e => portals.Contains(e.transform.position)));
+
+        // A wave of more enemies at once than portals in use spawns one at each
+        Run("click Stop", "type CustomName Few", "click Create", "set Scrubber 1", "click AddWave", "set EnemiesPerSpawn 6",
+            "set Portals 2", "click Save", "click Back", "wait 0.1", "click Custom/Icon(Clone)/Play");
+        Assert.True(Task.Run(() => Run("wait 2")).Wait(10000));
+        Assert.Equal(2, Enemies().Length);
     }
 
     [Fact]
@@ -285,6 +292,15 @@ public class RoundTests : SceneTest
         LoseEasyWith(50000);
         Assert.Equal(new[] { false, false, true }, new[] { "Gold", "Silver", "Bronze" }.Select(m => Get<Toggle>("Victory/" + m).isOn));
         Assert.Equal(210000, Read(file).playerData.highestScore);
+
+        // Sol can fall once time is up, to the enemies left
+        Run("click Continue", "type CustomName Late", "click Create", "set Minutes 1", "set Scrubber 58", "click AddWave",
+            "click Save", "click Back", "wait 0.1", "click Custom/Icon(Clone)/Play", "wait 62");
+        Assert.True(Get<Slider>("Hud/Progress").value >= 1 && Enemies().Length > 0);
+        Game.Sol().Damage(100);
+        Run("wait 1.1");
+        Assert.True(WaveSpawner.instance.victoryMenu.activeSelf);
+        Assert.Equal("Defeat...", TextOf("Victory/Title"));
     }
 
     [Fact]
