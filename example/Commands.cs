@@ -15,7 +15,7 @@ public static class Commands
 
     public const string Help =
         "commands: show | click ADDRESS | set ADDRESS NUMBER | toggle ADDRESS on|off | type ADDRESS TEXT\n" +
-        "          | wait SECONDS | menu ADDRESS ITEM [ARGUMENT] | quit\n" +
+        "          | wait SECONDS | menu ADDRESS ITEM | quit\n" +
         "an ADDRESS is a path of object names as show prints it, or any unique tail of one";
 
     /// <summary>
@@ -84,8 +84,8 @@ public static class Commands
     }
 
     /// <summary>
-    /// Calls the context menu item of the object's behaviours whose name the text starts with, handing it
-    /// the rest of the text where it takes an argument.
+    /// Calls the context menu item of the object's behaviours that has that name; as in Unity, it takes no
+    /// argument.
     /// </summary>
     static Action ContextMenu(GameObject gameObject, string text)
     {
@@ -94,9 +94,8 @@ public static class Commands
             foreach (MethodInfo method in behaviour.GetType().GetMethods())
             {
                 UnityEngine.ContextMenu item = method.GetCustomAttribute<UnityEngine.ContextMenu>();
-                if (item == null || !text.StartsWith(item.menuItem)) { continue; }
-                string argument = text.Substring(item.menuItem.Length).Trim();
-                return () => method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : new object[] { argument });
+                if (item == null || text != item.menuItem) { continue; }
+                return () => method.Invoke(behaviour, null);
             }
         }
         throw new ArgumentException("no context menu item: " + text);

@@ -311,9 +311,9 @@ public class WaveSpawner : MonoBehaviour
     }
 
     [ContextMenu("Load Round Settings")]
-    public void EditorLoadLevel(string _name)
+    public void EditorLoadLevel()
     {
-        LoadLevel(_name);
+        LoadLevel(Application.dataPath + "/Levels/Custom/" + Game.CurrentRoundSettings.roundTitle + ".lv");
     }
 
     public void SaveLevel(string _path, RoundSetting _settings)

@@ -98,7 +98,9 @@ public class LevelTests : SceneTest
         Run("menu WaveSpawner Save Round Settings");
         Assert.True(File.Exists(Path.Combine(levels, "Custom", title + ".lv")));
 
-        Run("menu WaveSpawner Load Round Settings " + Path.Combine(levels, "Easy", "Easy 1.lv"));
-        Assert.Equal("Easy 1", Round.roundTitle);
+        int matter = Round.roundMatter;
+        Round.roundMatter = 1;
+        Run("menu WaveSpawner Load Round Settings");
+        Assert.Equal(matter, Round.roundMatter);
     }
 }
