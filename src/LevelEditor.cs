@@ -265,9 +265,10 @@ public class LevelEditor : MonoBehaviour
         if (selectedWave >= 0)
         {
             uiWaveEditor.gameObject.SetActive(true);
-            // The rect is a copy, so Set here leaves uiEditorPane unchanged.
+            // The rect is a copy, so its new height is handed back to uiEditorPane.
             Rect temp = uiEditorPane.rect;
             temp.Set(uiEditorPane.rect.xMin, uiEditorPane.rect.yMax, uiEditorPane.rect.width, 720);
+            uiEditorPane.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, temp.height);
 
             UpdateWavePane(Game.CurrentRoundSettings.waves[selectedWave]);
         } else
@@ -275,6 +276,7 @@ public class LevelEditor : MonoBehaviour
             uiWaveEditor.gameObject.SetActive(false);
             Rect temp = uiEditorPane.rect;
             temp.Set(uiEditorPane.rect.xMin, uiEditorPane.rect.yMax, uiEditorPane.rect.width, 420);
+            uiEditorPane.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, temp.height);
         }
     }
 

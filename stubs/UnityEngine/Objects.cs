@@ -316,5 +316,15 @@ namespace UnityEngine
             get { return localPosition; }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
+
+        public enum Axis { Horizontal, Vertical }
+
+        /// <summary>
+        /// Sets the rect's width or height; the stand-in has no anchors, so that is its size.
+        /// </summary>
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            if (axis == Axis.Horizontal) { sizeDelta.x = size; } else { sizeDelta.y = size; }
+        }
     }
 }
