@@ -313,7 +313,7 @@ public class WaveSpawner : MonoBehaviour
     [ContextMenu("Load Round Settings")]
     public void EditorLoadLevel()
     {
-        LoadLevel(Application.dataPath + "/Levels/Custom/" + Game.CurrentRoundSettings.roundTitle + ".lv");
+        LoadLevel(Game.GetCustomLevelPath() + Game.CurrentRoundSettings.roundTitle + ".lv");
     }
 
     public void SaveLevel(string _path, RoundSetting _settings)
