@@ -53,7 +53,7 @@ public class ConstrutionOrb : MonoBehaviour {
         Destroy(Instantiate(buildParticle, this.transform.position, this.transform.rotation), 1);
 
         // Parenting the turret makes childCount nonzero, which is what HasTurret reads.
-        GameObject go = (GameObject)Instantiate(prefab, transform.position + new Vector3(0, 0, 25), transform.rotation);
+        GameObject go = Instantiate(prefab, transform.position + new Vector3(0, 0, 25), transform.rotation);
         go.transform.parent = this.transform;
     }
 

@@ -66,7 +66,7 @@ public class LevelSelection : MonoBehaviour
         for (int i = 0; i < filePaths.Length; i++)
         {
             // Spawn this level select icon
-            GameObject newIcon = Instantiate(selectionPrefab) as GameObject;
+            GameObject newIcon = Instantiate(selectionPrefab);
             menuTiles.Add(newIcon);
             LevelSelectIcon icon = newIcon.GetComponent<LevelSelectIcon>();
             icon.levelPath = filePaths[i];

@@ -50,7 +50,7 @@ public class RoundProgressBar : MonoBehaviour {
         {
             for (var i = 0; i < _round.waves[w].spawnIterations; i++)
             {
-                GameObject go = (GameObject)Instantiate((i == 0 && _round.waves[w].isBossWave) ? bossPin : (i == 0) ? wavePin : waveItterationPin, GetPinPosition((float)(_round.waves[w].waveStartTime + i * _round.waves[w].spawnDelaySeconds) / (_round.roundLengthInMin * 60)), Quaternion.identity);
+                GameObject go = Instantiate((i == 0 && _round.waves[w].isBossWave) ? bossPin : (i == 0) ? wavePin : waveItterationPin, GetPinPosition((float)(_round.waves[w].waveStartTime + i * _round.waves[w].spawnDelaySeconds) / (_round.roundLengthInMin * 60)), Quaternion.identity);
                 go.GetComponent<RectTransform>().SetParent(progressBar, true);
                 activePins.Add(go);
             }

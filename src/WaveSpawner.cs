@@ -281,7 +281,7 @@ public class WaveSpawner : MonoBehaviour
 
     void UpdateProgress()
     {
-        progress = (float)secondsSinceRoundStart / (float)secondsInRound;
+        progress = (float)secondsSinceRoundStart / secondsInRound;
 
         if(uiProgressBar != null)
         {

@@ -42,7 +42,7 @@ public class Weapon : MonoBehaviour
 		{
 			nextFireTime = Time.time + fireRate;
 
-			GameObject newBullet = (GameObject)Instantiate(bulletPrefab, transform.position, Quaternion.identity);
+			GameObject newBullet = Instantiate(bulletPrefab, transform.position, Quaternion.identity);
 			newBullet.GetComponent<Bullet>().SetProperties(transform.up * bulletSpeed, bulletDamage, targetLayer);
 		}
 	}
