@@ -265,18 +265,13 @@ public class LevelEditor : MonoBehaviour
         if (selectedWave >= 0)
         {
             uiWaveEditor.gameObject.SetActive(true);
-            // The rect is a copy, so its new height is handed back to uiEditorPane.
-            Rect temp = uiEditorPane.rect;
-            temp.Set(uiEditorPane.rect.xMin, uiEditorPane.rect.yMax, uiEditorPane.rect.width, 720);
-            uiEditorPane.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, temp.height);
+            uiEditorPane.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 720);
 
             UpdateWavePane(Game.CurrentRoundSettings.waves[selectedWave]);
         } else
         {
             uiWaveEditor.gameObject.SetActive(false);
-            Rect temp = uiEditorPane.rect;
-            temp.Set(uiEditorPane.rect.xMin, uiEditorPane.rect.yMax, uiEditorPane.rect.width, 420);
-            uiEditorPane.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, temp.height);
+            uiEditorPane.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 420);
         }
     }
 

@@ -148,11 +148,6 @@ namespace UnityEngine
         public float x, y, width, height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-
-        public float xMin { get { return x; } }
-        public float yMax { get { return y + height; } }
-
-        public void Set(float x, float y, float width, float height) { this = new Rect(x, y, width, height); }
     }
 
     public struct LayerMask
